@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Phase10;
@@ -689,6 +690,7 @@ namespace Phase10
         public void Serialize(Stream output)
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.SurrogateSelector = RandomSurrogate.Selector();
             bf.Serialize(output, this);
         }
 
@@ -700,7 +702,41 @@ namespace Phase10
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new GameStateBinder();
+            bf.SurrogateSelector = RandomSurrogate.Selector();
             return (GameState)bf.Deserialize(input);
+        }
+
+        /// <summary>
+        /// Writes and restores System.Random through its own fields, since this runtime does not
+        /// serialize it, so that the stock generator travels with the state.
+        /// </summary>
+        private sealed class RandomSurrogate : ISerializationSurrogate
+        {
+            private static readonly FieldInfo[] FIELDS = typeof(System.Random).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+
+            public static SurrogateSelector Selector()
+            {
+                SurrogateSelector selector = new SurrogateSelector();
+                selector.AddSurrogate(typeof(System.Random), new StreamingContext(StreamingContextStates.All), new RandomSurrogate());
+                return selector;
+            }
+
+            public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+            {
+                foreach (FieldInfo field in FIELDS)
+                {
+                    info.AddValue(field.Name, field.GetValue(obj));
+                }
+            }
+
+            public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+            {
+                foreach (FieldInfo field in FIELDS)
+                {
+                    field.SetValue(obj, info.GetValue(field.Name, field.FieldType));
+                }
+                return obj;
+            }
         }
 
         /// <summary>
