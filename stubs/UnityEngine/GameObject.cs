@@ -1,0 +1,7 @@
+// Stand-in for the engine's GameObject.
+namespace UnityEngine
+{
+    public class GameObject
+    {
+    }
+}
