@@ -214,8 +214,9 @@ public class GameController2 : MonoBehaviour
     {
         if (firstLoad)
         {
-            // firstLoad is never cleared here, so this sound plays on every sync.
+            // The start sound plays on the first sync only.
             gameObject.GetComponent<AudioSource>().Play();
+            firstLoad = false;
         }
 
         player0.SetPlayerActive(GameState.currentPlayerIndex == 0);

@@ -1,7 +1,0 @@
-// Stand-in for the engine's GameObject.
-namespace UnityEngine
-{
-    public class GameObject
-    {
-    }
-}
