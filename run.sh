@@ -1,7 +1,9 @@
 #!/usr/bin/env bash
 # bash run.sh test: installs Mono where it is missing, builds, and runs the tests under Mono.
+# bash run.sh start: the same install and build, then the table in the terminal (example/); the
+# saved game lives in PlayerPrefs.json in the folder it is started from.
 set -euo pipefail
-cd "$(dirname "$0")"
+here="$(cd "$(dirname "$0")" && pwd)"
 if ! command -v mono >/dev/null; then
     sudo=""; [ "$(id -u)" = 0 ] || sudo=sudo
     $sudo apt-get update
@@ -10,11 +12,16 @@ fi
 packages="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
 case "${1:-}" in
     test)
-        dotnet build tests/Tests.csproj -nologo -v quiet
+        cd "$here"
+        dotnet build tests/Tests.csproj -nologo -v quiet -clp:NoSummary
         mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll
         ;;
+    start)
+        dotnet build "$here/example/Start.csproj" -nologo -v quiet -clp:NoSummary >&2
+        exec mono "$here/example/bin/Debug/net48/Start.exe"
+        ;;
     *)
-        echo "usage: bash run.sh test" >&2
+        echo "usage: bash run.sh test|start" >&2
         exit 2
         ;;
 esac

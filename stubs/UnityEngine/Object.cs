@@ -11,6 +11,11 @@ namespace UnityEngine
     {
         public virtual string name { get; set; }
 
+        public override string ToString()
+        {
+            return name + " (" + GetType().FullName + ")";
+        }
+
         public static Object Instantiate(Object original)
         {
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
