@@ -2,21 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Phase10;
 using Xunit;
+using static TestCards;
 
 public class GoalTests
 {
-    static int nextId = 7000;
-
-    static List<Card> Cards(params int[] valueColorPairs)
-    {
-        var cards = new List<Card>();
-        for (int i = 0; i < valueColorPairs.Length; i += 2)
-        {
-            cards.Add(new Card(nextId++, valueColorPairs[i], valueColorPairs[i + 1]));
-        }
-        return cards;
-    }
-
     [Fact]
     public void RunValidity()
     {

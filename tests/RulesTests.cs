@@ -6,23 +6,12 @@ using System.Runtime.Serialization.Formatters.Binary;
 using Phase10;
 using UnityEngine;
 using Xunit;
+using static TestCards;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class RulesTests
 {
-    static int nextId = 5000;
-
-    static List<Card> Cards(params int[] valueColorPairs)
-    {
-        var cards = new List<Card>();
-        for (int i = 0; i < valueColorPairs.Length; i += 2)
-        {
-            cards.Add(new Card(nextId++, valueColorPairs[i], valueColorPairs[i + 1]));
-        }
-        return cards;
-    }
-
     [Fact]
     public void NewGameDealsPlayersAndStartsTheDiscardPileWithAValueCard()
     {
@@ -48,7 +37,7 @@ public class RulesTests
         state.SelectNextPlayer();
         var nora = state.PlayerStates[1];
         nora.HandCards = Cards(4, 1, 4, 2, 4, 3, 9, 1, 9, 2, 9, 3, 12, 4, 7, 2);
-        state.discardPile.Push(new Card(nextId++, 11, 4));
+        state.discardPile.Push(Cards(11, 4)[0]);
 
         Assert.True(Game.ComputeNextStep(state)); // draws: the 11 raises no score, so from stock
         Assert.True(state.cardDrawn);
@@ -56,7 +45,7 @@ public class RulesTests
         Assert.Equal(11, state.discardPile.Peek().Value);
 
         nora.HandCards.RemoveAt(8);
-        nora.HandCards.Add(new Card(nextId++, 5, 1));
+        nora.HandCards.Add(Cards(5, 1)[0]);
         Assert.True(Game.ComputeNextStep(state)); // lays out sets of 4 and 9
         Assert.True(nora.PhaseCompleted);
         Assert.Equal(new[] { 4, 4, 4 }, nora.FirstGroup.Select(c => c.Value));
@@ -87,7 +76,7 @@ public class RulesTests
         Assert.Equal(4, nora.SecondGroup.Count);
         Assert.Single(nora.HandCards);
 
-        state.PlayerStates[2].ActionCard = new Card(nextId++, Card.SKIP_VALUE, 5);
+        state.PlayerStates[2].ActionCard = Cards(Card.SKIP_VALUE, 5)[0];
         state.cardDisposed = true;
         Assert.True(Game.ComputeNextStep(state));
         Assert.True(Game.ComputeNextStep(state));
@@ -110,7 +99,7 @@ public class RulesTests
 
         state.PlayerStates[2].PhaseCompleted = true;
         state.PlayerStates[2].HandCards.RemoveRange(0, 8);
-        state.PlayerStates[1].HandCards.Add(new Card(nextId++, Card.SKIP_VALUE, 5));
+        state.PlayerStates[1].HandCards.Add(Cards(Card.SKIP_VALUE, 5)[0]);
         Game.DisposeCard(state);
         Assert.NotNull(state.PlayerStates[2].ActionCard);
     }
@@ -122,7 +111,7 @@ public class RulesTests
         state.SelectNextPlayer();
         var nora = state.PlayerStates[1];
         nora.HandCards = Cards(4, 1, 4, 2, 9, 1, 12, 3);
-        state.discardPile.Push(new Card(nextId++, 9, 4));
+        state.discardPile.Push(Cards(9, 4)[0]);
         Game.SelectBestCardToDrawnToCompletePhase(state);
         Assert.Contains(nora.HandCards, c => c.Value == 9 && c.color == 4);
         Assert.Equal(1, state.discardPile.Count);

@@ -8,21 +8,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestCards;
 
 public class TableTests
 {
-    static int nextId = 9000;
-
-    static List<Card> Cards(params int[] valueColorPairs)
-    {
-        var cards = new List<Card>();
-        for (int i = 0; i < valueColorPairs.Length; i += 2)
-        {
-            cards.Add(new Card(nextId++, valueColorPairs[i], valueColorPairs[i + 1]));
-        }
-        return cards;
-    }
-
     /// <summary>
     /// The table as the engine opens it: set up, Start on the first frame, the first sync one
     /// second later.
