@@ -7,7 +7,7 @@ here="$(cd "$(dirname "$0")" && pwd)"
 if ! command -v mono >/dev/null; then
     sudo=""; [ "$(id -u)" = 0 ] || sudo=sudo
     $sudo apt-get update
-    $sudo apt-get install -y mono-complete
+    $sudo env DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete
 fi
 packages="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
 case "${1:-}" in

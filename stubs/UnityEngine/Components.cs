@@ -45,18 +45,12 @@ namespace UnityEngine
     public class SpriteRenderer : Component
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class Texture2D : Object
     {
-        public readonly int width;
-        public readonly int height;
-
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 

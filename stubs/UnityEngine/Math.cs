@@ -23,11 +23,6 @@ namespace UnityEngine
         {
             return new Vector2(v.x, v.y);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0:0.##}, {1:0.##})", x, y);
-        }
     }
 
     public struct Vector3
@@ -90,11 +85,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0:0.##}, {1:0.##}, {2:0.##})", x, y, z);
-        }
     }
 
     public struct Color
@@ -113,7 +103,6 @@ namespace UnityEngine
         }
 
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
-        public static Color white { get { return new Color(1, 1, 1); } }
         public static Color black { get { return new Color(0, 0, 0); } }
         public static Color red { get { return new Color(1, 0, 0); } }
         public static Color green { get { return new Color(0, 1, 0); } }
