@@ -47,7 +47,8 @@ namespace Phase10
 
         /// <summary>
         /// Pads each group short of neededLenght with wild cards from the start of the list, if
-        /// enough exist, as SetGoal does.
+        /// enough exist. Every group takes them from the same list, so several groups can hold the
+        /// same wild card.
         /// </summary>
         protected void PadWithWildCards(List<List<Card>> groups, List<Card> wildCards)
         {

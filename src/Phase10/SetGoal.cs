@@ -85,20 +85,8 @@ namespace Phase10
                 }
                 cardList.Add(card);
             }
-            // These lists are the same objects as in dict, so the padding below shows in the
-            // result.
             List<List<Card>> resultList = new List<List<Card>>(dict.Values);
-            if(wildCards.Count > 0)
-            {
-                foreach(List<Card> l in dict.Values)
-                {
-                    int missingAmout = neededLenght - l.Count;
-                    if(missingAmout > 0 && missingAmout <= wildCards.Count)
-                    {
-                        l.AddRange(wildCards.GetRange(0, missingAmout));
-                    }
-                }
-            }
+            PadWithWildCards(resultList, wildCards);
             return resultList;
         }
 
