@@ -132,11 +132,11 @@ public class CardController2 : MonoBehaviour, IBeginDragHandler, IDragHandler, I
         {
             GameController2.Instance.SynchronizeUI();
         }
-        Transform layout = Placeholder.transform.parent;
+        BaseLayout2 layout = Placeholder.transform.parent == null ? null : Placeholder.transform.parent.GetComponent<BaseLayout2>();
         Placeholder.transform.SetParent(null);
-        if (layout != null && layout.GetComponent<BaseLayout2>() != null)
+        if (layout != null)
         {
-            layout.GetComponent<BaseLayout2>().LayoutChildren(true);
+            layout.LayoutChildren(true);
         }
     }
 }
