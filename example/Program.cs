@@ -128,7 +128,7 @@ public static class Program
             shown += " \"" + text.text + "\"";
         }
         Animator animator = transform.GetComponent<Animator>();
-        bool hidden = animator != null && animator.GetBool("hidden");
+        bool hidden = Hidden(transform);
         if (animator != null)
         {
             shown += hidden ? " (hidden)" : "";
@@ -146,7 +146,16 @@ public static class Program
     }
 
     /// <summary>
-    /// The first active object of that name, depth first; a path's parts are looked for in turn.
+    /// A dialog whose Animator has "hidden" set: what is below it does not show.
+    /// </summary>
+    private static bool Hidden(Transform transform)
+    {
+        Animator animator = transform.GetComponent<Animator>();
+        return animator != null && animator.GetBool("hidden");
+    }
+
+    /// <summary>
+    /// The first object of that name that shows, depth first; a path's parts are looked for in turn.
     /// </summary>
     private static GameObject Find(string path)
     {
@@ -169,6 +178,10 @@ public static class Program
 
     private static Transform FindBelow(Transform parent, string name)
     {
+        if (Hidden(parent))
+        {
+            return null;
+        }
         foreach (Transform child in parent)
         {
             if (!child.gameObject.activeSelf)
@@ -196,6 +209,10 @@ public static class Program
 
     private static IEnumerable<CardController2> Cards(Transform parent)
     {
+        if (Hidden(parent))
+        {
+            yield break;
+        }
         foreach (Transform child in parent)
         {
             if (child.gameObject.activeSelf)
