@@ -1,5 +1,7 @@
 // Stand-in for the engine's PlayerPrefs: the keys live in PlayerPrefs.json in the working folder,
-// read at first use and written by Save, so that they outlive the process.
+// read at first use and written by Save and when the program ends (as the engine writes them when
+// the application quits), so that they outlive the process.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -20,6 +22,7 @@ namespace UnityEngine
                     values = File.Exists(FILE)
                         ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FILE))
                         : new Dictionary<string, string>();
+                    AppDomain.CurrentDomain.ProcessExit += (sender, args) => Save();
                 }
                 return values;
             }
