@@ -14,7 +14,10 @@ case "${1:-}" in
     test)
         cd "$here"
         dotnet build tests/Tests.csproj -nologo -v quiet -clp:NoSummary
-        mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll
+        # In the runner's own application domain: Mono 6.8 can hang for good while it unloads a test
+        # domain whose timer thread (from the tests' HTTP requests) is aborted. MONO_PATH lets the
+        # domain that a test makes find the test assemblies.
+        MONO_PATH=tests/bin/Debug/net48 mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll -noappdomain
         ;;
     start)
         dotnet build "$here/example/Start.csproj" -nologo -v quiet -clp:NoSummary >&2
