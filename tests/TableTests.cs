@@ -181,8 +181,13 @@ public class TableTests
         Assert.Equal(0, state.currentPlayerIndex);
         EngineLoop.Run(AppSettingsController.gameSpeed * 0.2f);
         Assert.Equal(1, state.currentPlayerIndex);
-        EngineLoop.Run(AppSettingsController.gameSpeed * 20);
-        Assert.Equal(0, state.currentPlayerIndex);
+        // The deal is random: skip cards laid on this player can make the opponent's play last
+        // longer, and the opponent can win the phase before this player's turn comes back.
+        for (int i = 0; i < 50 && PlayerPrefs.GetString("state") == ""; i++)
+        {
+            EngineLoop.Run(AppSettingsController.gameSpeed * 20);
+        }
+        Assert.True(state.currentPlayerIndex == 0 || state.PhaseWinner != null);
         Assert.NotEqual("", PlayerPrefs.GetString("state"));
     }
 
