@@ -18,8 +18,9 @@ public class HorizontalCardLayout2 : BaseLayout2
     }
 
     /// <summary>
-    /// The new index is one past the right-most child whose x is at or left of pos, or 0 if there
-    /// is none. Layout runs again only when the index changes.
+    /// The new index is one past the right-most other child whose x is at or left of pos, or 0 if
+    /// there is none, counted among the other children only. Layout runs again only when the index
+    /// changes.
     /// </summary>
     public override void InsertChild(Transform child, Vector3 pos)
     {
@@ -34,9 +35,10 @@ public class HorizontalCardLayout2 : BaseLayout2
         for (int i = transform.childCount - 1; i >= 0; i--)
         {
             var c = transform.GetChild(i);
+            if (c == child) continue;
             if (c.transform.position.x <= pos.x)
             {
-                newIndex = i + 1;
+                newIndex = oldIndex >= 0 && i > oldIndex ? i : i + 1;
                 break;
             }
         }

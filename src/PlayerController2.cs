@@ -109,7 +109,7 @@ public class PlayerController2 : MonoBehaviour, ICardReceiver
         // goal and the phase is not yet marked complete.
         if (playerIndex == 0)
         {
-            PlayerState localPlayer = GameState.CurrentPlayerState;
+            PlayerState localPlayer = playerState;
             if (localPlayer.PhaseCompleted)
             {
                 ShowConfirmPhaseCompleteDialog(false);

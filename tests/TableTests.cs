@@ -112,6 +112,11 @@ public class TableTests
         Drag(View(table, hand[0]), View(table, hand[3]));
         Assert.Equal(new[] { 2, 3, 4, 1 }, hand.Select(c => c.Value));
         Assert.Equal(4, table.player0.handCards.transform.childCount);
+
+        // Onto its right neighbour, the card takes that neighbour's place.
+        EngineLoop.Run(1);
+        Drag(View(table, hand[0]), View(table, hand[1]));
+        Assert.Equal(new[] { 3, 2, 4, 1 }, hand.Select(c => c.Value));
     }
 
     [Fact]
@@ -131,6 +136,10 @@ public class TableTests
         Assert.Equal(3, me.FirstGroup.Count);
         Assert.Single(me.HandCards);
         Assert.False(Hidden(table.player0.phaseCompleteDialog));
+        table.GameState.currentPlayerIndex = 1;
+        table.SynchronizeUI();
+        Assert.False(Hidden(table.player0.phaseCompleteDialog));
+        table.GameState.currentPlayerIndex = 0;
 
         table.player0.phaseCompleteDialog.GetComponentInChildren<Button>().onClick.Invoke();
         Assert.True(me.PhaseCompleted);
