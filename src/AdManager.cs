@@ -49,8 +49,8 @@ public class AdManager {
             Debug.Log("Ad Settings received: \n" + json);
             settings = ParseSettings(json);
             if (settings != null && settings.Count > 0) {
-                // Only settings that parse into at least one entry are saved, so a malformed
-                // server reply never replaces the last good stored copy.
+                // Only settings that parse into at least one entry, each naming a known handler, are
+                // saved, so a malformed server reply never replaces the last good stored copy.
                 SaveAdSettings(json);
             }
         }
@@ -90,7 +90,7 @@ public class AdManager {
     private List<AdSettings> ParseSettings(string json) {
         try {
             AdSettings[] array = getJsonArray<AdSettings>(json);
-            if (array.Length < 1) {
+            if (array.Length < 1 || !Array.TrueForAll(array, s => Enum.IsDefined(typeof(AdSettings.AdHandlerEnum), s.handler))) {
                 return null;
             }
 
@@ -249,8 +249,10 @@ public class AdManager {
         }
 
         public override void LoadAd() {
-            // A new InterstitialAd is made on every load. Handlers stay attached to the earlier
-            // ones.
+            // A new InterstitialAd is made on every load, and the earlier one is destroyed.
+            if (interstitial != null) {
+                interstitial.Destroy();
+            }
             interstitial = new InterstitialAd(adUnitKey);
             interstitial.OnAdFailedToLoad += HandleOnAdFailedToLoad;
             interstitial.OnAdLoaded += HandleOnAdLoad;
@@ -288,10 +290,8 @@ public class AdManager {
         }
 
         public override void LoadAd() {
-            // _lastLoadedTime starts at 0, so no load happens in the first minSecondsBetweenLoads
-            // seconds after startup. With 120, the first load can only succeed once
-            // realtimeSinceStartup reaches 120.
-            if (Time.realtimeSinceStartup - _lastLoadedTime < minSecondsBetweenLoads) {
+            // The spacing applies once an ad has loaded, so the first load happens at once.
+            if (_loadedHandler != null && Time.realtimeSinceStartup - _lastLoadedTime < minSecondsBetweenLoads) {
                 Debug.Log("Not loading ad because of too short time between");
                 return;
             }

@@ -90,22 +90,19 @@ public class AdManagerTests
         }
 
         PlayerPrefs.DeleteKey("ad-settings");
-        EngineLoop.Run(120);
         Assert.Equal("AdMob interstitial shown: YOUR_ADMOB_INTERSTITIAL_UNIT_ID_1", LoadAndShow());
     }
 
     [Fact]
     public void ProvidersAreTriedInOrderAndSpacedFromTheLastSuccess()
     {
-        int spacing = (int)Time.realtimeSinceStartup + 30;
+        int spacing = 60;
         PlayerPrefs.SetString("ad-settings", ("[{'handler':'AdMob','adUnit':'a1','minSecondsBetween':" + spacing + "},"
             + "{'handler':'Amazon','adUnit':'k1'},{'handler':'AdMob','adUnit':'a2'}]").Replace('\'', '"'));
         var manager = new AdManager();
         InterstitialAd.FailLoads = true;
         try
         {
-            Assert.Null(LoadAndShow(manager));
-            EngineLoop.Run(31);
             Assert.Equal("Amazon interstitial shown: k1", LoadAndShow(manager));
             InterstitialAd.FailLoads = false;
             Assert.Equal("Amazon interstitial shown: k1", LoadAndShow(manager));

@@ -1,6 +1,6 @@
 // Stand-in for the AdMob plug-in (GoogleMobileAds.Api), not rebuilt: no network. A load reports
 // back as loaded, or as failed while FailLoads is set (only tests set it); Show writes one line
-// naming the ad unit.
+// naming the ad unit; Destroy lets the ad and its handlers go.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -39,6 +39,13 @@ namespace GoogleMobileAds.Api
         public void Show()
         {
             Console.WriteLine("AdMob interstitial shown: " + adUnitId);
+        }
+
+        public void Destroy()
+        {
+            loaded = false;
+            OnAdLoaded = null;
+            OnAdFailedToLoad = null;
         }
     }
 
