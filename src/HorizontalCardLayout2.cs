@@ -18,9 +18,8 @@ public class HorizontalCardLayout2 : BaseLayout2
     }
 
     /// <summary>
-    /// The new index is one past the right-most other child whose x is at or left of pos, or 0 if
-    /// there is none, counted among the other children only. Layout runs again only when the index
-    /// changes.
+    /// The new index, counted among the other children, is one past the right-most one whose x is
+    /// at or left of pos, or 0 if there is none. Layout runs again only when the index changes.
     /// </summary>
     public override void InsertChild(Transform child, Vector3 pos)
     {
