@@ -225,7 +225,7 @@ namespace Phase10
                 DisposeSkipCard(state, card);
                 return;
             }
-            PlayerState state2 = state.GetPlayerState(state.NextPlayerIndex);
+            PlayerState nextPlayerState = state.GetPlayerState(state.NextPlayerIndex);
             if (!playerState.PhaseCompleted)
             {
                 int bestScore = 0;
@@ -238,7 +238,7 @@ namespace Phase10
                     }
                     // While the next player has a laid-out phase, a card that fits any laid-out
                     // group is kept rather than discarded.
-                    if (state2.PhaseCompleted && state.CanHitCardAnywhere(candidate))
+                    if (nextPlayerState.PhaseCompleted && state.CanHitCardAnywhere(candidate))
                     {
                         continue;
                     }
@@ -292,15 +292,15 @@ namespace Phase10
             {
                 return s != currentPlayerState && s.ActionCard == null;
             });
-            foreach (PlayerState tmp in states)
+            foreach (PlayerState candidate in states)
             {
                 if (target == null)
                 {
-                    target = tmp;
+                    target = candidate;
                 }
-                else if (target.HandCards.Count > tmp.HandCards.Count)
+                else if (target.HandCards.Count > candidate.HandCards.Count)
                 {
-                    target = tmp;
+                    target = candidate;
                 }
             }
             if (target != null && target.PhaseCompleted)
@@ -309,21 +309,21 @@ namespace Phase10
                 return;
             }
             target = null;
-            foreach (PlayerState s2 in state.PlayerStates)
+            foreach (PlayerState candidate in state.PlayerStates)
             {
-                if (s2 == currentPlayerState || s2.ActionCard != null)
+                if (candidate == currentPlayerState || candidate.ActionCard != null)
                 {
                     continue;
                 }
-                if (s2.currentPhaseNumber > currentPlayerState.currentPhaseNumber)
+                if (candidate.currentPhaseNumber > currentPlayerState.currentPhaseNumber)
                 {
                     // Keeps the highest phase number seen; among equal phase numbers the later
                     // seat wins.
-                    if (target != null && target.currentPhaseNumber > s2.currentPhaseNumber)
+                    if (target != null && target.currentPhaseNumber > candidate.currentPhaseNumber)
                     {
                         continue;
                     }
-                    target = s2;
+                    target = candidate;
                 }
             }
             if (target != null)
@@ -841,14 +841,14 @@ namespace Phase10
                 {
                     return null;
                 }
-                List<PlayerState> calc = finalPlayerStates.FindAll(ps => ps.PhaseCompleted);
-                if (calc.Count < 1)
+                List<PlayerState> candidates = finalPlayerStates.FindAll(ps => ps.PhaseCompleted);
+                if (candidates.Count < 1)
                 {
                     return null;
                 }
                 // Ascending, so the lowest total comes first.
-                calc.Sort((a, b) => a.OverallPoints - b.OverallPoints);
-                return calc[0];
+                candidates.Sort((a, b) => a.OverallPoints - b.OverallPoints);
+                return candidates[0];
             }
         }
 
@@ -954,8 +954,8 @@ namespace Phase10
         /// </summary>
         public Card GetNextCardFromStock(bool valueOnly, bool forAIPlayer)
         {
-            int tmp = 0;
-            while (tmp++ < 50)
+            int tries = 0;
+            while (tries++ < 50)
             {
                 Card card = GenerateRandomCard(cardIdSequence++);
                 if (valueOnly && !card.IsValueCard)
