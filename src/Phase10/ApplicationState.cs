@@ -104,8 +104,8 @@ namespace Phase10
                 new Card(i++, 4, 1), 
                 new Card(i++, 6, 1), 
                 new Card(i++, 9, 1), 
-                new Card(i++, 0, 5), 
-                new Card(i++, -1, 5)
+                new Card(i++, Card.JOCKER_VALUE, 5), 
+                new Card(i++, Card.SKIP_VALUE, 5)
             };
 
             gameState.discardPile.Push(new Card(i++, 10, 1));
@@ -121,8 +121,8 @@ namespace Phase10
                 new Card(i++, 2, 1),
                 new Card(i++, 3, 1),
                 new Card(i++, 1, 1),
-                new Card(i++, 0, 5), 
-                new Card(i++, -1, 5)
+                new Card(i++, Card.JOCKER_VALUE, 5), 
+                new Card(i++, Card.SKIP_VALUE, 5)
             };
         }
     }

@@ -967,8 +967,7 @@ namespace Phase10
                     if (this.stockPileRandom.Next(0, 100) < DIFFICULTY_PERCENT_FACTOR * this.gameSettings.Difficulty)
                     {
                         Debug.Log("Tune card");
-                        // Value 0 is JOCKER_VALUE, so the card becomes a wild card.
-                        card.Value = 0;
+                        card.Value = Card.JOCKER_VALUE;
                         card.color = 0;
                     }
                 }
