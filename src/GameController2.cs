@@ -279,9 +279,7 @@ public class GameController2 : MonoBehaviour
     {
         foreach (var card in cards)
         {
-            var go = GetCardGameObjectForCard(card);
-            var cc = go.GetComponent<CardController2>();
-            cc.Card = card;
+            GetCardGameObjectForCard(card).Card = card;
         }
     }
 
@@ -409,9 +407,8 @@ public class GameController2 : MonoBehaviour
         }
 
         cardController = CreateNewCardObject(card);
-        var script = cardController.GetComponent<CardController2>();
-        script.Card = card;
-        script.ShowBackside = backside;
+        cardController.Card = card;
+        cardController.ShowBackside = backside;
         cardController.gameObject.name = card.ToString();
         CardGameObjects[card.Id] = cardController;
         return cardController;

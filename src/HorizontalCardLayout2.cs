@@ -67,9 +67,9 @@ public class HorizontalCardLayout2 : BaseLayout2
         float boxHeight = rtWorldSize.y;
 
         float sumWidth = 0;
-        foreach (var child in transform)
+        foreach (Transform child in transform)
         {
-            sumWidth += ScaledWidth(((Transform)child).GetComponent<SpriteRenderer>(), boxHeight);
+            sumWidth += ScaledWidth(child.GetComponent<SpriteRenderer>(), boxHeight);
         }
 
         float cardWidth = sumWidth / childCount;

@@ -109,15 +109,14 @@ public class PlayerController2 : MonoBehaviour, ICardReceiver
         // goal and the phase is not yet marked complete.
         if (playerIndex == 0)
         {
-            PlayerState localPlayer = playerState;
-            if (localPlayer.PhaseCompleted)
+            if (playerState.PhaseCompleted)
             {
                 ShowConfirmPhaseCompleteDialog(false);
             }
             else
             {
                 ShowConfirmPhaseCompleteDialog(
-                localPlayer.CurrentPhase.IsGoalReached(localPlayer.FirstGroup, localPlayer.SecondGroup));
+                playerState.CurrentPhase.IsGoalReached(playerState.FirstGroup, playerState.SecondGroup));
             }
         }
 

@@ -160,15 +160,13 @@ namespace Phase10
             {
                 return false;
             }
-            List<Card> cards = this.FirstGroup;
-            if (CurrentPhase.FirstGoal.CanAddCardToGroup(cards, card))
+            if (CurrentPhase.FirstGoal.CanAddCardToGroup(this.FirstGroup, card))
             {
                 return true;
             }
             if (CurrentPhase.SecondGoal != null)
             {
-                cards = this.SecondGroup;
-                if (this.CurrentPhase.SecondGoal.CanAddCardToGroup(cards, card))
+                if (this.CurrentPhase.SecondGoal.CanAddCardToGroup(this.SecondGroup, card))
                 {
                     return true;
                 }
