@@ -242,9 +242,9 @@ public class GameController2 : MonoBehaviour
         for (int i = 0; i < draggedCardContainer.transform.childCount; i++)
         {
             Transform child = draggedCardContainer.transform.GetChild(i);
-            CardController2 card2 = child.GetComponent<CardController2>();
-            if (card2 == null) continue;
-            actionCards.Add(card2);
+            CardController2 card = child.GetComponent<CardController2>();
+            if (card == null) continue;
+            actionCards.Add(card);
         }
 
         actionCardDiscardPile.SetCards(actionCards);

@@ -48,9 +48,9 @@ public class GoalPileController2 : MonoBehaviour, ICardReceiver
             {
                 firstLayout = false;
                 var rt = cardContainer.GetComponent<RectTransform>();
-                foreach (var go in cardObjects)
+                foreach (var card in cardObjects)
                 {
-                    rt.PositionAndScaleToMatch(go.transform);
+                    rt.PositionAndScaleToMatch(card.transform);
                 }
                 firstLayout = false;
             }

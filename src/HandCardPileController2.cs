@@ -14,9 +14,9 @@ public class HandCardPileController2 : MonoBehaviour, ICardReceiver
         if (firstLayout)
         {
             var rt = cardContainer.GetComponent<RectTransform>();
-            foreach (var go in childs)
+            foreach (var card in childs)
             {
-                rt.PositionAndScaleToMatch(go.transform);
+                rt.PositionAndScaleToMatch(card.transform);
             }
             firstLayout = false;
         }
