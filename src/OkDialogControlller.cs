@@ -52,7 +52,7 @@ public class OkDialogControlller : MonoBehaviour
 
     public string Text
     {
-        get { return textField.GetComponent<Text>().text; }
-        set { textField.GetComponent<Text>().text = value; }
+        get { return textField.text; }
+        set { textField.text = value; }
     }
 }
